@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+/// <summary>
+/// Sign-in prompt that hides itself once the local user is authenticated.
+/// </summary>
+public class Massanger : MonoBehaviour {
+
+	void Awake () {
+		if (Social.localUser.authenticated) {
+			gameObject.SetActive(false);
+		}
+	}
+	public void ClickedSignin() {
+		Social.localUser.Authenticate((bool succes) => {
+			if (!succes) {
+				return;
+			}
+		});
+		// Runs right after starting authentication, so the prompt hides even if sign-in later
+		// fails.
+		gameObject.SetActive(false);
+	}
+
+}
