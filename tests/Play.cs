@@ -1,0 +1,44 @@
+// Runs the example's scenes as the host does: a fresh engine, the title, then a mode's click.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Play
+{
+	public static StringWriter output;
+
+	public static void Title()
+	{
+		Engine.Reset();
+		PlayerPrefs.path = Path.GetTempFileName();
+		typeof(Admob).GetField("bannerView", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		output = new StringWriter();
+		Console.SetOut(output);
+		Scenes.Register();
+		Engine.Load(0);
+		Run(0.1f);
+	}
+
+	public static void Game(string mode)
+	{
+		Title();
+		GameObject.Find("UIEvents").SendMessage("SelectMode", mode);
+		Run(0.1f);
+	}
+
+	public static void Run(float seconds)
+	{
+		for (int i = 0; i < Math.Round(seconds / Time.deltaTime); i++) { Engine.Frame(); }
+	}
+
+	public static T Get<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
+
+	public static object Field(object target, string name)
+	{
+		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+	}
+}
