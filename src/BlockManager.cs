@@ -19,8 +19,7 @@ public class BlockManager : MonoBehaviour {
 			blockList.AddLast(blocks[i]);
 		}
 
-		// Count / 2 is integer division before rounding, so 5 blocks give 2 and 4 give 2.
-		int center = Mathf.CeilToInt(blockList.Count / 2);
+		int center = Mathf.CeilToInt(blockList.Count / 2f);
 		while(true){
 			float nearestDistance = Mathf.Infinity;
 			int counter = 0;

@@ -16,10 +16,8 @@ public class Massanger : MonoBehaviour {
 			if (!succes) {
 				return;
 			}
+			gameObject.SetActive(false);
 		});
-		// Runs right after starting authentication, so the prompt hides even if sign-in later
-		// fails.
-		gameObject.SetActive(false);
 	}
 
 }
