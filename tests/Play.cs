@@ -1,6 +1,7 @@
 // Runs the example's scenes as the host does: a fresh engine, the title, then a mode's click.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -27,7 +28,18 @@ static class Play
 	{
 		Title();
 		GameObject.Find("UIEvents").SendMessage("SelectMode", mode);
-		Run(0.1f);
+		Run(0.02f);
+	}
+
+	public static CarControl Car { get { return Get<CarControl>("Car"); } }
+
+	// Puts an AI car in the player's lane, dz from it, and runs until they hit.
+	public static AICar Crash(float dz)
+	{
+		AICar ai = Engine.objects.First(g => g.layer == 8).GetComponent<AICar>();
+		ai.transform.position = new Vector3(Car.transform.position.x, 0, Car.transform.position.z + dz);
+		for (int i = 0; i < 100 && !ai.crashed; i++) { Engine.Frame(); }
+		return ai;
 	}
 
 	public static void Run(float seconds)
@@ -40,5 +52,10 @@ static class Play
 	public static object Field(object target, string name)
 	{
 		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+	}
+
+	public static void Field(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 }
