@@ -12,7 +12,7 @@ public static class Scenes
 	}
 
 	// Sets a field as Unity's loader does, private [SerializeField] ones too.
-	static void Set(object target, string field, object value)
+	public static void Set(object target, string field, object value)
 	{
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 	}

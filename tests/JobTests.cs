@@ -117,7 +117,7 @@ public class JobTests
 		Play.Game("F");
 		Input.SetAxis("Vertical", 1);
 		Play.Run(1);
-		AICar[] cars = Engine.objects.Select(g => g.GetComponent<AICar>()).Where(c => c != null).ToArray();
+		AICar[] cars = Play.AICars();
 		float[] z = cars.Select(c => c.transform.position.z).ToArray();
 		Play.Run(20);
 

@@ -33,10 +33,12 @@ static class Play
 
 	public static CarControl Car { get { return Get<CarControl>("Car"); } }
 
+	public static AICar[] AICars() { return Engine.objects.Select(g => g.GetComponent<AICar>()).Where(c => c != null).ToArray(); }
+
 	// Puts an AI car in the player's lane, dz from it, and runs until they hit.
 	public static AICar Crash(float dz)
 	{
-		AICar ai = Engine.objects.First(g => g.layer == 8).GetComponent<AICar>();
+		AICar ai = AICars()[0];
 		ai.transform.position = new Vector3(Car.transform.position.x, 0, Car.transform.position.z + dz);
 		for (int i = 0; i < 100 && !ai.crashed; i++) { Engine.Frame(); }
 		return ai;
@@ -52,10 +54,5 @@ static class Play
 	public static object Field(object target, string name)
 	{
 		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-	}
-
-	public static void Field(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 }

@@ -35,7 +35,7 @@ public class RuleTests
 		Play.Run(0.02f);
 		Assert.Equal(car.numGears - 2, Play.Field(car, "GearNum"));
 
-		GameObject ai = Engine.objects.First(g => g.layer == 8);
+		GameObject ai = Play.AICars()[0].gameObject;
 		GameObject rail = new GameObject("Rail") { layer = 9 }, wall = new GameObject("Wall");
 		car.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = rail, relativeVelocity = new Vector3(0, 0, 20) });
 		car.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = wall, relativeVelocity = new Vector3(0, 0, 6.5f) });
@@ -56,7 +56,7 @@ public class RuleTests
 		traffic.carNumLimit = 2;
 		traffic.lane = new[] { new AICarController.laneParam(-5.6f, false) };
 		Play.Run(0.04f);
-		AICar[] cars = Engine.objects.Select(g => g.GetComponent<AICar>()).Where(c => c != null).OrderBy(c => c.destroyDistance).ToArray();
+		AICar[] cars = Play.AICars().OrderBy(c => c.destroyDistance).ToArray();
 		Assert.Equal(new[] { 100f, 115f }, cars.Select(c => c.destroyDistance));
 		Assert.Equal(15, cars[0].transform.position.z - cars[1].transform.position.z, 0);
 
@@ -64,7 +64,7 @@ public class RuleTests
 		traffic = Play.Get<AICarController>("AICarController");
 		traffic.carNumLimit = 3;
 		Play.Run(0.04f);
-		cars = Engine.objects.Select(g => g.GetComponent<AICar>()).Where(c => c != null).ToArray();
+		cars = Play.AICars();
 		LinkedList<AICar>[] lanes = (LinkedList<AICar>[])Play.Field(traffic, "carsonLanes");
 		// The leader at 60 m doing 15 and a follower at 40 m doing 25 share a lane; a third car is in
 		// another. Gives the follower's lane after one tick.
@@ -99,8 +99,8 @@ public class RuleTests
 		Play.Run(0.02f);
 		Play.Car.enabled = false;
 		PlayMenu menu = Play.Get<PlayMenu>("PlayMenu");
-		Play.Field(menu, "distance", km);
-		Play.Field(menu, "time", seconds);
+		Scenes.Set(menu, "distance", km);
+		Scenes.Set(menu, "time", seconds);
 		PlayerPrefs.SetInt(mode == "N" ? "SCORE" : "TIME", best);
 		Play.Get<GameOver>("GameOver").End();
 		Play.Run(3);
