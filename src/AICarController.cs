@@ -51,7 +51,8 @@ public class AICarController : MonoBehaviour {
 		while(true) {
 			for(int i = 0; i < carsonLanes.Length; i++) {
 				LinkedListNode<AICar> node = carsonLanes[i].First;
-				for(; node != null; node = node.Next) {
+				for(LinkedListNode<AICar> next; node != null; node = next) {
+					next = node.Next;
 					AICar car = node.Value;
 					float distance = Mathf.Abs(playerCar.position.z - car.transform.position.z);
 					// Cars further from the player than their destroyDistance are recycled to a

@@ -20,7 +20,7 @@ public class CarCamera : MonoBehaviour {
     void LateUpdate() {
         Vector3 desiredPosition = car.position + distance;
 
-        transform.position = desiredPosition;
+        transform.position = Vector3.Lerp(transform.position, desiredPosition, damping * Time.deltaTime);
 
     }
 }

@@ -20,7 +20,7 @@ public class Wheel : MonoBehaviour
 
     private void Start()
     {
-        // Stays null when this object's collider is not a WheelCollider.
-        wheelCollider = GetComponent<Collider>() as WheelCollider;
+        // Stays null when this object has no WheelCollider.
+        wheelCollider = GetComponent<WheelCollider>();
     }
 }

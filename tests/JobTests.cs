@@ -76,6 +76,9 @@ public class JobTests
 		Input.SetAxis("Vertical", 1);
 		Input.SetAxis("Horizontal", 0.3f);
 		Play.Run(3);
+		// Damped: it settles on the offset once the car is held still.
+		Play.Car.GetComponent<Rigidbody>().isKinematic = true;
+		Play.Run(1);
 		Vector3 offset = Camera.main.transform.position - Play.Car.transform.position;
 		Assert.True(Play.Car.transform.position.x > 1);
 		Assert.Equal(0, offset.x, 3);
