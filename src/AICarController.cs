@@ -88,8 +88,8 @@ public class AICarController : MonoBehaviour {
 								// and backNode as the first car behind it.
 								LinkedListNode<AICar> n = carsonLanes[targetLane].First;
 								while(n != null) {
-									float temp = n.Value.transform.position.z - car.transform.position.z;
-									if(Mathf.Sign(temp) != intervalSign) {
+									float interval = n.Value.transform.position.z - car.transform.position.z;
+									if(Mathf.Sign(interval) != intervalSign) {
 										backNode = n;
 										break;
 									}else{
@@ -148,10 +148,10 @@ public class AICarController : MonoBehaviour {
 			for(LinkedListNode<AICar> node = carsonLanes[i].First; node != null; node = node.Next) {
 				AICar car = node.Value;
 				if(car.transform.position.x != lane[car.laneNum].position) {
-					Vector3 temp = car.transform.position;
+					Vector3 position = car.transform.position;
 					// The car slides sideways towards its lane's x at sideSpeed units per second.
-					temp.x = Mathf.MoveTowards(temp.x, lane[car.laneNum].position, car.sideSpeed * Time.deltaTime);
-					car.transform.position = temp;
+					position.x = Mathf.MoveTowards(position.x, lane[car.laneNum].position, car.sideSpeed * Time.deltaTime);
+					car.transform.position = position;
 				}
 				// Rotation 270 about x makes -up point along +z, or along -z on a reversing lane.
 				// Crashed cars that are not kinematic are left to physics.

@@ -43,10 +43,10 @@ public class CarSound : MonoBehaviour
 
     void Update ()
     {
-        if (simple) { EngineSound2(); } else { EngineSound(); }
+        if (simple) { SimpleEngineSound(); } else { EngineSound(); }
     }
 
-    void EngineSound2()
+    void SimpleEngineSound()
     {
         // Once the car is disabled, this mutes the engine and stops this component's updates.
         if (!carControl.enabled)
