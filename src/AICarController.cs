@@ -64,7 +64,7 @@ public class AICarController : MonoBehaviour {
 						distance = previousCar == null ? float.PositiveInfinity : Mathf.Abs(previousCar.transform.position.z - car.transform.position.z);
 						float relativeV = previousCar == null ? float.NegativeInfinity : car.speed - previousCar.speed;
 						float passTime = 3.5f;
-						if(distance < (minInterval)) {
+						if(distance < minInterval) {
 							car.speed = node.Previous.Value.speed;
 						}else if(distance < (relativeV * passTime)) {
 							// Only the outer lanes 0 and 3 may move inward, to lane 1 or 2.
@@ -209,7 +209,7 @@ public class AICarController : MonoBehaviour {
 			Vector3 interval = position - nearCar.Value.transform.position;
 			Vector3 toPlayer = position - playerCar.position;
 			if(Mathf.Abs(interval.z) < minInterval || Mathf.Sign(interval.z) != Mathf.Sign(toPlayer.z)) {
-				position.z = nearCar.Value.transform.position.z + Mathf.Sign(toPlayer.z) * (minInterval);
+				position.z = nearCar.Value.transform.position.z + Mathf.Sign(toPlayer.z) * minInterval;
 				car.destroyDistance = Mathf.Abs(position.z - playerCar.position.z);
 				car.transform.position = position;
 			}

@@ -83,8 +83,6 @@ public class CarControl : MonoBehaviour
     private GameOver gameOver;
     private AICarController aictrl;
 
-	static Dictionary<string, int> dd = new Dictionary<string, int>();
-
 	void Awake()
 	{
 		aictrl = GameObject.FindWithTag("AICarController").GetComponent<AICarController>();
