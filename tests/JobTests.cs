@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of ../shared/DESIGN.md, through the example's scenes.
+// One test for each job the game does, through the example's scenes.
 public class JobTests
 {
 	[Fact]
